@@ -1,0 +1,7 @@
+namespace BattleSystem
+{
+    public enum eUseSkillCondtionType
+    {
+        eEnemyPerHp = 1,
+    }
+}
