@@ -1,4 +1,4 @@
-using YoukiaDataPack;
+using LorbebexDataPack;
 
 namespace BattleSystem
 {
