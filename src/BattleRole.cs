@@ -142,7 +142,7 @@ namespace BattleSystem
         {
             for (int i = effects.Count - 1; i >= 0; --i)
             {
-                if (!all && effects[i].Value > Scene.Frame) continue;
+                if (!all && effects[i].Value >= Scene.Frame) continue;
                 uint status = effects[i].Key;
                 effects.RemoveAt(i);
                 if ((status & (uint)eRoleStatus.DISABLE) != 0)
