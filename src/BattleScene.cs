@@ -603,7 +603,7 @@ namespace BattleSystem
             }
  
             BattleAI roleAI = Runtime.Instance<BattleAI>(unit.Data.DB.AI);
-            
+            unit.Data.Role = unit;
             unit.Init(new IdleBehavior());
             unit.BattleBehaviors[BattleRole.eBehaviorType.Attack]
                 = unit.Data.Skills[0].CreateInstance(unit.Data.SkillLevels[0], 0,
