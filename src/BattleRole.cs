@@ -70,12 +70,12 @@ namespace BattleSystem
         {
             ClearEffects(false);
             bool living = Data[eRoleProp.Hp] > 0 && Active;
-            if (living && aiEnable && Scene.GameOverDefeatCamp == -1)
-            {
-                AI.Update();
-            }
             if (living)
             {
+                if (aiEnable && Scene.GameOverDefeatCamp == -1)
+                {
+                    AI.Update();
+                }
                 CurrentBehavior.Update();
             }
             if (!living || CurrentBehavior.IsEnd)

@@ -33,10 +33,11 @@ namespace BattleSystem
             {
                 Bullet bullet = bullets[i];
                 Vector2f offset = bullet.Target.Pos - bullet.Pos;
+                float distance = offset.Magnitude;
                 float speed = bullet.Skill.Config.BulletSpeed;
-                if (offset.Magnitude > speed)
+                if (distance > speed)
                 {
-                    bullet.Pos = bullet.Pos + offset * (speed / offset.Magnitude);
+                    bullet.Pos = bullet.Pos + offset * (speed / distance);
                     ++i;
                     continue;
                 }
