@@ -258,7 +258,7 @@ namespace BattleSystem
             while (FrameDelta > 1)
             {
                 List<BattleCmdRecordData> datas = null;
-                if (presetCmd != null && presetCmd.TryGetValue(Frame, out datas))
+                if (!Pause && presetCmd != null && presetCmd.TryGetValue(Frame, out datas))
                 {
                     for (int i = 0; i < datas.Count; ++i)
                     {
@@ -618,7 +618,7 @@ namespace BattleSystem
                                                                                     0, unit.Data.ExtraEffectLevels[2],
                                                                                     null) as BattleBehavior : null;
             unit.BattleBehaviors[BattleRole.eBehaviorType.SuperSkill]
-                = (unit.Data.Skills.Length > 4 && unit.Data.Skills[4] != null) ? unit.Data.Skills[4].CreateInstance(unit.Data.SkillLevels[3],
+                = (unit.Data.Skills.Length > 3 && unit.Data.Skills[3] != null) ? unit.Data.Skills[3].CreateInstance(unit.Data.SkillLevels[3],
                                                                                     0, unit.Data.ExtraEffectLevels[3],
                                                                                     null) as BattleBehavior : null;
             this.DelayFrameRun.Add(1, () =>

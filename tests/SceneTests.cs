@@ -65,6 +65,7 @@ namespace BattleSystem.Tests
             Assert.Null(scene.GetRoleByUid("7"));
             Battle.Run(scene, 1);
             Assert.Same(unit, scene.GetRoleByUid("7"));
+            Assert.Equal(3u, unit.BattleBehaviors[BattleRole.eBehaviorType.SuperSkill].ID);
             Battle.Run(scene, 60);
 
             Assert.Contains(scene.LogPropRecrods, record => record.Contains("Uid: 7 | Xp: "));
