@@ -467,19 +467,19 @@ namespace BattleSystem
             role.Init(new IdleBehavior());
             role.BattleBehaviors[BattleRole.eBehaviorType.Attack]
                 = roleData.Skills[0].CreateInstance(roleData.SkillLevels[0], 0,
-                                                    roleData.ExtraEffectLevels[0]) as BattleBehavior;
+                                                    roleData.ExtraEffectLevels[0]);
             role.BattleBehaviors[BattleRole.eBehaviorType.AttackEx]
                 = (roleData.Skills[1] != null) ? roleData.Skills[1].CreateInstance(roleData.SkillLevels[1], 0,
                                                                                     roleData.ExtraEffectLevels[1],
-                                                                                    new ConfigurableBehavior(0, 0, 0, 0, null)) as BattleBehavior : null;
+                                                                                    new ConfigurableBehavior(0, 0, 0, 0, null)) : null;
             role.BattleBehaviors[BattleRole.eBehaviorType.Skill]
                 = (roleData.Skills[2] != null) ? roleData.Skills[2].CreateInstance(roleData.SkillLevels[2],
                                                                                     0, roleData.ExtraEffectLevels[2],
-                                                                                    new ConfigurableBehavior(0, 0, 0, 0, null)) as BattleBehavior : null;
+                                                                                    new ConfigurableBehavior(0, 0, 0, 0, null)) : null;
             role.BattleBehaviors[BattleRole.eBehaviorType.SuperSkill]
                 = (roleData.Skills[3] != null) ? roleData.Skills[3].CreateInstance(roleData.SkillLevels[3],
                                                                                     0, roleData.ExtraEffectLevels[3],
-                                                                                    new ConfigurableBehavior(0, 0, 0, 0, null)) as BattleBehavior : null;
+                                                                                    new ConfigurableBehavior(0, 0, 0, 0, null)) : null;
             if (role.Data.Sid == "1000001")
             {
                 for (int i = 4; i < roleData.Skills.Length; ++i)
@@ -487,7 +487,7 @@ namespace BattleSystem
                     if (roleData.Skills[i] != null)
                     {
                         BattleBehavior behavior = roleData.Skills[i].CreateInstance(roleData.SkillLevels[i], 0,
-                            roleData.ExtraEffectLevels[i]) as BattleBehavior;
+                            roleData.ExtraEffectLevels[i]);
                         if (!(behavior is PassiveBehavior))
                         {
                             role.HulaoOffSceneSkill[roleData.Skills[i].ID] = new BattleRole.SceneSkillInfo((SkillConfigBehavior)behavior, roleData.SkillUseLimit[i]);
@@ -502,7 +502,7 @@ namespace BattleSystem
                     if (roleData.Skills[i] != null)
                     {
                         BattleBehavior behavior = roleData.Skills[i].CreateInstance(roleData.SkillLevels[i], 0,
-                            roleData.ExtraEffectLevels[i]) as BattleBehavior;
+                            roleData.ExtraEffectLevels[i]);
                         if (!(behavior is PassiveBehavior))
                         {
                             role.DragonSceneSkill[roleData.Skills[i].ID] = new BattleRole.SceneSkillInfo((SkillConfigBehavior)behavior, 1);
@@ -526,35 +526,35 @@ namespace BattleSystem
 
             double alertRange = role.Data.DB.PosTypeMask() == 1 ? 8 :
                                 role.Data.DB.PosTypeMask() == 2 ? 10 : 12;
-            ((BattleAI)role.AI).SetAlertRange(alertRange);
+            role.AI.SetAlertRange(alertRange);
             role.Aggro.SetAlertRange(alertRange);
             
 
             ConfigurableBehavior attack = role.BattleBehaviors[BattleRole.eBehaviorType.Attack] as SkillConfigBehavior;
             ConfigurableBehavior skill = role.BattleBehaviors[BattleRole.eBehaviorType.Skill] as SkillConfigBehavior;
             ConfigurableBehavior superSkill = role.BattleBehaviors[BattleRole.eBehaviorType.SuperSkill] as SkillConfigBehavior;
-            ((BattleAI)role.AI).SetAttackRange(attack.Config.AIUseDistance.Get(attack.Level));
+            role.AI.SetAttackRange(attack.Config.AIUseDistance.Get(attack.Level));
             if (skill != null)
             {
-                ((BattleAI)role.AI).SetSkillRange(skill.Config.AIUseDistance.Get(skill.Level));
+                role.AI.SetSkillRange(skill.Config.AIUseDistance.Get(skill.Level));
             }
             if (superSkill != null)
             {
-                ((BattleAI)role.AI).SetSuperSkillRange(superSkill.Config.AIUseDistance.Get(superSkill.Level));
+                role.AI.SetSuperSkillRange(superSkill.Config.AIUseDistance.Get(superSkill.Level));
             }
 
             if (role.Data.DB.RolePosType == BattleRoleDef.eRolePosType.Gurad)
             {
-                ((BattleAI)role.AI).SetAlertRange(10);
+                role.AI.SetAlertRange(10);
                 role.Aggro.SetAlertRange(10);
-                ((BattleAI)role.AI).SetAttackRange(7);
+                role.AI.SetAttackRange(7);
             }
 
             if (role.Data.DB.RolePosType == BattleRoleDef.eRolePosType.Dragon)
             {
-                ((BattleAI)role.AI).SetAlertRange(20);
+                role.AI.SetAlertRange(20);
                 role.Aggro.SetAlertRange(20);
-                ((BattleAI)role.AI).SetAttackRange(20);
+                role.AI.SetAttackRange(20);
             }
 
             if (HideRoleIds.Contains(role.Data.Sid))
@@ -607,20 +607,20 @@ namespace BattleSystem
             unit.Init(new IdleBehavior());
             unit.BattleBehaviors[BattleRole.eBehaviorType.Attack]
                 = unit.Data.Skills[0].CreateInstance(unit.Data.SkillLevels[0], 0,
-                                                    unit.Data.ExtraEffectLevels[0]) as BattleBehavior;
+                                                    unit.Data.ExtraEffectLevels[0]);
             unit.BattleBehaviors[BattleRole.eBehaviorType.AttackEx]
                 = (unit.Data.Skills.Length > 2 && unit.Data.Skills[1] != null) ? unit.Data.Skills[1].CreateInstance(unit.Data.SkillLevels[1], 0,
                                                                                     unit.Data.ExtraEffectLevels[1],
-                                                                                    null) as BattleBehavior : null;
+                                                                                    null) : null;
             
             unit.BattleBehaviors[BattleRole.eBehaviorType.Skill]
                 = (unit.Data.Skills.Length > 3 && unit.Data.Skills[2] != null) ? unit.Data.Skills[2].CreateInstance(unit.Data.SkillLevels[2],
                                                                                     0, unit.Data.ExtraEffectLevels[2],
-                                                                                    null) as BattleBehavior : null;
+                                                                                    null) : null;
             unit.BattleBehaviors[BattleRole.eBehaviorType.SuperSkill]
                 = (unit.Data.Skills.Length > 3 && unit.Data.Skills[3] != null) ? unit.Data.Skills[3].CreateInstance(unit.Data.SkillLevels[3],
                                                                                     0, unit.Data.ExtraEffectLevels[3],
-                                                                                    null) as BattleBehavior : null;
+                                                                                    null) : null;
             this.DelayFrameRun.Add(1, () =>
             {
                 roleQueryHash++;
@@ -641,23 +641,23 @@ namespace BattleSystem
             unit.Aggro.AggroValue = unit.Data[eRoleProp.Hate];
 
             double alertRange = 30;
-            ((BattleAI)unit.AI).SetAlertRange(alertRange);
+            unit.AI.SetAlertRange(alertRange);
             unit.Aggro.SetAlertRange(alertRange);
             ConfigurableBehavior attack = unit.BattleBehaviors[BattleRole.eBehaviorType.Attack] as SkillConfigBehavior;
-            ((BattleAI)unit.AI).SetAttackRange(attack.Config.AIUseDistance.Get(attack.Level));
+            unit.AI.SetAttackRange(attack.Config.AIUseDistance.Get(attack.Level));
             
             if (unit.Data.DB.RolePosType == BattleRoleDef.eRolePosType.Gurad)
             {
-                ((BattleAI)unit.AI).SetAlertRange(10);
+                unit.AI.SetAlertRange(10);
                 unit.Aggro.SetAlertRange(10);
-                ((BattleAI)unit.AI).SetAttackRange(7);
+                unit.AI.SetAttackRange(7);
             }
 
             if (unit.Data.DB.RolePosType == BattleRoleDef.eRolePosType.Dragon)
             {
-                ((BattleAI)unit.AI).SetAlertRange(20);
+                unit.AI.SetAlertRange(20);
                 unit.Aggro.SetAlertRange(20);
-                ((BattleAI)unit.AI).SetAttackRange(20);
+                unit.AI.SetAttackRange(20);
             }
 
             if (HideRoleIds.Contains(unit.Data.Sid))
@@ -998,7 +998,7 @@ namespace BattleSystem
                 int camp = int.Parse(camps[0]);
                 foreach (BattleRole role in this.RolesDic[camp].Values)
                 {
-                    BattleAI ai = role.AI as BattleAI;
+                    BattleAI ai = role.AI;
                     if (!HideAutoIds.Contains(role.Data.Sid))
                     {
                         ai.AutoBattle = this.isEnableAutoBattle;
@@ -1120,7 +1120,7 @@ namespace BattleSystem
                 //修正身为"玩家准备替上的角色"，但是在batch过程中已经行动的角色。
                 if (role.Faction == 0)
                 {
-                    BattleAI ai = role.AI as BattleAI;
+                    BattleAI ai = role.AI;
                     ai.AutoBattle = this.isEnableAutoBattle;
                     ai.AutoSuperSkill = this.isEnableAutoSuperSkill;
                 }
