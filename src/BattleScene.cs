@@ -262,8 +262,7 @@ namespace BattleSystem
                 {
                     for (int i = 0; i < datas.Count; ++i)
                     {
-                        BattleCmdRecordData data = datas[i];
-                        ExecuteCmd(data.CmdData);
+                        ExecuteCmd(datas[i].CmdData);
                     }
                 }
                 FrameDelta -= 1;
@@ -276,8 +275,7 @@ namespace BattleSystem
 
                 for (int i = 0; i < RolesDic.Length; i++)
                 {
-                    int faction = i;
-                    foreach (BattleRole role in RolesDic[faction].Values)
+                    foreach (BattleRole role in RolesDic[i].Values)
                     {
                         role.Update();
                     }
@@ -427,8 +425,7 @@ namespace BattleSystem
             }
             stringBuilder.Append("Result: ").Append(GameOverDefeatCamp).Append(" Total Frame: ").Append(Frame).Append("\n");
             stringBuilder.Append("----------------------------------------------------------------------------------------------------------------------------------------------\n");
-            string str = stringBuilder.ToString();
-            return str;
+            return stringBuilder.ToString();
         }
 
         public void GameOver(int defeatCamp)
@@ -906,10 +903,7 @@ namespace BattleSystem
         private bool ExecuteCmdRoleSkillAction(ref BattleCmdData data)
         {
             string[] detail;
-            BattleRole role = null;
-            {
-                role = GetRoleByUid(data.RoleUid);
-            }
+            BattleRole role = GetRoleByUid(data.RoleUid);
             if (role == null)
             {
                 DispatchEvent(BattleDef.eEvent.LogError, "Role Data is null!", data.Args, data.RoleUid);
@@ -994,8 +988,7 @@ namespace BattleSystem
                 {
                     return false;
                 }
-                var camps = data.Args.Split(new char[] { ',' });
-                int camp = int.Parse(camps[0]);
+                int camp = int.Parse(detail[0]);
                 foreach (BattleRole role in this.RolesDic[camp].Values)
                 {
                     BattleAI ai = role.AI;
