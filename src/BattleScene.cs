@@ -152,8 +152,8 @@ namespace BattleSystem
             AutoFight = baseData.autoBattle == 1;
 
             BenchCountArr = new int[2][][][];
-            BenchCountArr[0] = CalculateBenchCount(myBenchRoles);
-            BenchCountArr[1] = CalculateBenchCount(enemyBenchRoles);
+            BenchCountArr[MY_FACTION] = CalculateBenchCount(myBenchRoles);
+            BenchCountArr[ENEMY_FACTION] = CalculateBenchCount(enemyBenchRoles);
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace BattleSystem
                         SceneScript.checkAliveTime();
                     }
 
-                    int defeatCamp = 0;
+                    int defeatCamp = MY_FACTION;
 
                     if (RemainingTime <= 0)
                     {
@@ -318,7 +318,7 @@ namespace BattleSystem
                                         hpRate += 1.0 * role.Data[eRoleProp.Hp] / role.Data[eRoleProp.MaxHp];
                                     }
                                 }
-                                BattleRoleData[][][] benchRoles = c == 0 ? MyBenchRoles : EnemyBenchRoles;
+                                BattleRoleData[][][] benchRoles = c == MY_FACTION ? MyBenchRoles : EnemyBenchRoles;
                                 foreach (BattleRoleData role in benchRoles[0][0])
                                 {
                                     if (role != null && !role.Sid.Equals("2000001") &&
@@ -329,12 +329,12 @@ namespace BattleSystem
                                     }
                                 }
 
-                                if (c == 0)
+                                if (c == MY_FACTION)
                                 {
                                     myAliveCount = aliveCount;
                                     myCumulativeHpRate = hpRate;
                                 }
-                                else if (c == 1)
+                                else if (c == ENEMY_FACTION)
                                 {
                                     enemyAliveCount = aliveCount;
                                     enemyCumulativeHpRate = hpRate;
@@ -776,8 +776,8 @@ namespace BattleSystem
         public List<BattleAvatar> Query(List<BattleAvatar> buffer = null, QueryFilter filter = null)
         {
             buffer = buffer == null ? new List<BattleAvatar>() : buffer;
-            Query(0, buffer, filter);
-            Query(1, buffer, filter);
+            Query(MY_FACTION, buffer, filter);
+            Query(ENEMY_FACTION, buffer, filter);
             return buffer;
         }
 
@@ -1007,7 +1007,7 @@ namespace BattleSystem
             switch (data.CmdBody)
             {
                 case BattleDef.eBattleCmdBody.KillEmemy:
-                    foreach (BattleRole role in this.RolesDic[1].Values)
+                    foreach (BattleRole role in this.RolesDic[ENEMY_FACTION].Values)
                     {
                         role.Data.Set(eRoleProp.Hp, 1);
                         role.Data.Set(eRoleProp.MaxHp, 1);
@@ -1024,7 +1024,7 @@ namespace BattleSystem
                     }
                     break;
                 case BattleDef.eBattleCmdBody.damage1E:
-                    foreach (BattleRole role in this.RolesDic[1].Values)
+                    foreach (BattleRole role in this.RolesDic[ENEMY_FACTION].Values)
                     {
                         int damagevalue = 100000000;
                         long harm = role.Data[eRoleProp.Hp] - damagevalue;
@@ -1111,7 +1111,7 @@ namespace BattleSystem
                 this.SceneScript.SetPassiveSkill(role);
 
                 //修正身为"玩家准备替上的角色"，但是在batch过程中已经行动的角色。
-                if (role.Faction == 0)
+                if (role.Faction == MY_FACTION)
                 {
                     BattleAI ai = role.AI;
                     ai.AutoBattle = this.isEnableAutoBattle;
