@@ -508,10 +508,10 @@ namespace BattleSystem
                 }
             }
 
-            string aggroRange;
-            if (roleData.DB.AIArgs.TryGetValue("BuildingFirst", out aggroRange))
+            string buildingFirst;
+            if (roleData.DB.AIArgs.TryGetValue("BuildingFirst", out buildingFirst))
             {
-                if (aggroRange == "1")
+                if (buildingFirst == "1")
                 {
                     role.Aggro.BuildingFirst = true;
                 }
@@ -625,10 +625,10 @@ namespace BattleSystem
             });
             
 
-            string aggroRange;
-            if (unit.Data.DB.AIArgs.TryGetValue("BuildingFirst", out aggroRange))
+            string buildingFirst;
+            if (unit.Data.DB.AIArgs.TryGetValue("BuildingFirst", out buildingFirst))
             {
-                if (aggroRange == "1")
+                if (buildingFirst == "1")
                 {
                     unit.Aggro.BuildingFirst = true;
                 }
@@ -806,19 +806,19 @@ namespace BattleSystem
         {
             for (int i = 0; i < RolesDic.Length; ++i)
             {
-                BattleRole[] uids = new BattleRole[RolesDic[i].Values.Count];  // 暂时方案如果战斗角色的Dispose不会把自己从ithis.RolesDic[i]移除则会发生死循环
-                RolesDic[i].Values.CopyTo(uids, 0);
+                BattleRole[] roles = new BattleRole[RolesDic[i].Values.Count];  // 暂时方案如果战斗角色的Dispose不会把自己从this.RolesDic[i]移除则会发生死循环
+                RolesDic[i].Values.CopyTo(roles, 0);
                 BulletManager.Clear();
-                for (int j = 0; j < uids.Length; ++j)
+                for (int j = 0; j < roles.Length; ++j)
                 {
-                    DispatchEvent(BattleDef.eEvent.RoleDispose, uids[j]);
-                    if (uids[j].Data.DB.RoleUnitType == BattleRoleDef.eRoleUnitType.BOSS)
+                    DispatchEvent(BattleDef.eEvent.RoleDispose, roles[j]);
+                    if (roles[j].Data.DB.RoleUnitType == BattleRoleDef.eRoleUnitType.BOSS)
                     {
-                        DispatchEvent(BattleDef.eEvent.BOSSDispose, uids[j]);
+                        DispatchEvent(BattleDef.eEvent.BOSSDispose, roles[j]);
                     }
-                    if (!uids[j].IsDispose)
+                    if (!roles[j].IsDispose)
                     {
-                        uids[j].Dispose();
+                        roles[j].Dispose();
                     }
                 }
             }
